@@ -22,6 +22,7 @@ namespace torbetra.Common
         public ModelConfig()
         {
             ModelsPath = System.IO.Path.Combine(Config.GetAppPath(), "Models");
+            ListModelInfo = new List<ModelInfo>();
             if (!Directory.Exists(ModelsPath))
                 Directory.CreateDirectory(ModelsPath);
         }

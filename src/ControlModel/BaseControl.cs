@@ -288,7 +288,9 @@ namespace torbetra.Common.ControlModel
             // as Browsable(false) are still shown.
             PropertyDescriptor descriptor = TypeDescriptor.GetProperties(this.GetType())["EditValue"];
             BrowsableAttribute attribute = (BrowsableAttribute)descriptor.Attributes[typeof(BrowsableAttribute)];
-            FieldInfo nameBrowsable = attribute.GetType().GetField("browsable", BindingFlags.Instance | BindingFlags.NonPublic);
+            // Mono keeps the flag in the auto-property's backing field.
+            FieldInfo nameBrowsable = attribute.GetType().GetField("browsable", BindingFlags.Instance | BindingFlags.NonPublic)
+                ?? attribute.GetType().GetField("<Browsable>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic);
             nameBrowsable.SetValue(attribute, true);
         }
 

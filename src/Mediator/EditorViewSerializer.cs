@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using Utils;
 using torbetra.Common;
 using System.Data;
 using torbetra.Common.Control;
@@ -53,15 +52,15 @@ namespace torbetra.Common.Mediator
 		/// <param name="editor"></param>
 		public void Deserialize(string FileName, EditorView form, EditorMediator editor)
 		{
-			// The form is reinitialised before the model is located, so it is cleared even when no
+			// The form is reinitialised once the model is located, so it stays as it was when no
 			// matching model is found.
 			IEditorWindow fr = (editor.View as IEditorWindow);
-
-			fr.ReInit();
 
 			Report report = this.FindModel(new FileInfo(FileName));
 			if (report != null)
 			{
+				fr.ReInit();
+
 				report.RunMode = ViewType.Editor;
 				editor.Report = report;
 				(fr as ITreeListWindow).Report = report;

@@ -34,7 +34,7 @@ namespace torbetra.Common.Mediator
 
         private void PagePanels_Changed(object sender, PageViewInfoCollectionChangeEventArgs e)
         {
-            if (e.type == PageViewInfoCollectionChangeType.Add)
+            if (e.type == ChangeType.Add)
             {
                 this.createTreeList(e.page.page.tlItem, e.page.page.Children, false, true);
                 this.PageVisibleChange();

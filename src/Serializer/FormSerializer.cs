@@ -8,7 +8,7 @@ using System.Runtime.Serialization.Json;
 
 namespace torbetra.Common.Serializer
 {
-    public class FormSerializer
+    public class FormSerializer : IModelLoader
     {
         public  string  Serialize(Report report)
         {

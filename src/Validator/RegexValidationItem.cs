@@ -1,9 +1,12 @@
+using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 
 namespace torbetra.Common.Validator
 {
+    [DataContract]
     public class RegexValidationItem: IValidationItem
     {
+        [DataMember]
         private MaskItem mask;
         private Regex regex;
         
@@ -13,6 +16,12 @@ namespace torbetra.Common.Validator
             // An invalid mask pattern throws here, at construction.
             regex = new Regex(mask.Mask);
         }        
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            regex = new Regex(mask.Mask);
+        }
 
         public string Execute(object value)
         {

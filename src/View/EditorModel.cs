@@ -504,7 +504,7 @@ namespace torbetra.Common.View
                 }
                 
                 (editor as torbetraGrid).gc.Width = grid.WidthGrid;
-                (editor as torbetraGridAddedRow).Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
+                (editor as torbetraGrid).Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
                 (editor as torbetraGrid).ChangeCell += new EventHandler(torbetra_ControlEditValue_Changed);
             }
             else if (ctrl is GridAddedRow)

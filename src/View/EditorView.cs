@@ -8,21 +8,16 @@ using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
-using WeifenLuo.WinFormsUI.Docking;
 using torbetra.Common.ControlModel;
-using Sample;
-using Sample.Controls;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using System.IO;
-using torbetra.Common.Model;
 using torbetra.Common;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using NCalc;
 using torbetra.Common.Properties;
 using torbetra.Utils;
-using torbetra.Common.Report;
 
 namespace torbetra.Common.View
 {
@@ -822,7 +817,7 @@ namespace torbetra.Common.View
             get { return model.CurrentPage; }
         }
 
-        public Control GetControl(string pageName, string controlName,Page page = null)
+        public System.Windows.Forms.Control GetControl(string pageName, string controlName,Page page = null)
         {
             return model.GetControl(pageName, controlName,page);
         }

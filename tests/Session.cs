@@ -1,0 +1,60 @@
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using torbetra.Common;
+using torbetra.Common.ControlModel;
+using torbetra.Common.Mediator;
+using torbetra.Common.View;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Editor.Tests
+{
+    /// <summary>
+    /// Starts the editor as EditorApp does: the settings and models as Program loads them, then an
+    /// EditorView with its EditorMediator on the sample model.
+    /// </summary>
+    public class Session
+    {
+        public EditorView View;
+        public EditorMediator Mediator;
+
+        public static string ModelPath
+        {
+            get { return Path.Combine(torbetra.Utils.Config.GetAppPath(), "Models", "Anketa.xml"); }
+        }
+
+        static Session()
+        {
+            AppGlobal.Instance.Config.Load();
+            AppGlobal.Instance.OrganizationConfig.Load();
+            EditorMediator.ImportModels();
+        }
+
+        public Session(string document = "")
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
+            View = new EditorView();
+            Mediator = new EditorMediator(View, EditorMediator.LoadModel(ModelPath), document);
+        }
+
+        public Report Report
+        {
+            get { return Mediator.Report; }
+        }
+
+        public T Control<T>(string name) where T : BaseControl
+        {
+            return (T)ReportUtils.GetControlByName(Report, name);
+        }
+
+        /// <summary>
+        /// The editor of a control of a loaded page.
+        /// </summary>
+        public T Editor<T>(string page, string name) where T : System.Windows.Forms.Control
+        {
+            return (T)View.GetControl(page, name);
+        }
+    }
+}
