@@ -50,6 +50,16 @@ namespace Editor.Tests
         }
 
         /// <summary>
+        /// Clicks the ribbon's button with this caption.
+        /// </summary>
+        public void Click(string caption)
+        {
+            foreach (DevExpress.XtraBars.BarItem item in View.Ribbon.Items)
+                if (item.Caption == caption)
+                    item.PerformClick();
+        }
+
+        /// <summary>
         /// The editor of a control of a loaded page.
         /// </summary>
         public T Editor<T>(string page, string name) where T : System.Windows.Forms.Control

@@ -185,6 +185,7 @@ namespace torbetra.Common.Mediator
             view.SaveButton.Enabled = true;
             signature = null;
             Report.ReportChange = false;
+            ShowFiles();
         }
 
         private void view_Validating(object sender, ValidatingEventArgs e)
