@@ -45,6 +45,19 @@ namespace torbetra.Common.Control
         }
 
         /// <summary>
+        /// Adds the add and delete buttons below the caption.
+        /// </summary>
+        protected void AddButtons(string add, EventHandler onAdd, string delete, EventHandler onDelete)
+        {
+            SimpleButton btnAdd = new SimpleButton() { Text = add, Width = 110, Top = caption.Bottom };
+            SimpleButton btnDelete = new SimpleButton() { Text = delete, Width = 110, Top = btnAdd.Bottom + 2 };
+            btnAdd.Click += onAdd;
+            btnDelete.Click += onDelete;
+            Controls.Add(btnAdd);
+            Controls.Add(btnDelete);
+        }
+
+        /// <summary>
         /// The editor of a cell of the given type; a list cell offers its dictionary's codes.
         /// </summary>
         public static RepositoryItem CreateEditor(GridCellType type, DictionaryList source)
@@ -122,8 +135,6 @@ namespace torbetra.Common.Control
     /// </summary>
     public class torbetraGridAddedRow : torbetraGridBase
     {
-        private SimpleButton btnAdd = new SimpleButton() { Text = "Добавить строку", Width = 110 };
-        private SimpleButton btnDelete = new SimpleButton() { Text = "Удалить строку", Width = 110 };
         private GridAddedRow grid;
 
         public CalculationHelper CalculationHelper { get; set; }
@@ -132,12 +143,7 @@ namespace torbetra.Common.Control
 
         public torbetraGridAddedRow()
         {
-            btnAdd.Top = caption.Bottom;
-            btnDelete.Top = btnAdd.Bottom + 2;
-            btnAdd.Click += (s, e) => AddRow();
-            btnDelete.Click += (s, e) => DeleteRow(gv.FocusedRowHandle);
-            Controls.Add(btnAdd);
-            Controls.Add(btnDelete);
+            AddButtons("Добавить строку", (s, e) => AddRow(), "Удалить строку", (s, e) => DeleteRow(gv.FocusedRowHandle));
         }
 
         public void Configure(GridAddedRow grid)
@@ -205,8 +211,6 @@ namespace torbetra.Common.Control
     /// </summary>
     public class torbetraGridAddedPage : torbetraGridBase
     {
-        private SimpleButton btnAdd = new SimpleButton() { Text = "Добавить лист", Width = 110 };
-        private SimpleButton btnDelete = new SimpleButton() { Text = "Удалить лист", Width = 110 };
         private GridAddedPage grid;
         private int index;
 
@@ -219,12 +223,7 @@ namespace torbetra.Common.Control
 
         public torbetraGridAddedPage()
         {
-            btnAdd.Top = caption.Bottom;
-            btnDelete.Top = btnAdd.Bottom + 2;
-            btnAdd.Click += (s, e) => NewPage();
-            btnDelete.Click += (s, e) => DeletePage(gv.FocusedRowHandle);
-            Controls.Add(btnAdd);
-            Controls.Add(btnDelete);
+            AddButtons("Добавить лист", (s, e) => NewPage(), "Удалить лист", (s, e) => DeletePage(gv.FocusedRowHandle));
         }
 
         public void Configure(GridAddedPage grid)

@@ -19,17 +19,20 @@ namespace torbetra.Common.ControlModel.TypeConverters
     /// </summary>
     public class BooleanTypeConverter : BooleanConverter
     {
+        protected virtual string TrueText { get { return "Да"; } }
+        protected virtual string FalseText { get { return "Нет"; } }
+
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
             if (destinationType == typeof(string) && value is bool)
-                return (bool)value ? "Да" : "Нет";
+                return (bool)value ? TrueText : FalseText;
             return base.ConvertTo(context, culture, value, destinationType);
         }
 
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
             if (value is string)
-                return (string)value == "Да";
+                return (string)value == TrueText;
             return base.ConvertFrom(context, culture, value);
         }
     }
@@ -37,21 +40,10 @@ namespace torbetra.Common.ControlModel.TypeConverters
     /// <summary>
     /// Shows a page's visibility as "Видима" or "Скрыта".
     /// </summary>
-    public class CheckedTypeConverter : BooleanConverter
+    public class CheckedTypeConverter : BooleanTypeConverter
     {
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType == typeof(string) && value is bool)
-                return (bool)value ? "Видима" : "Скрыта";
-            return base.ConvertTo(context, culture, value, destinationType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            if (value is string)
-                return (string)value == "Видима";
-            return base.ConvertFrom(context, culture, value);
-        }
+        protected override string TrueText { get { return "Видима"; } }
+        protected override string FalseText { get { return "Скрыта"; } }
     }
 
     /// <summary>
