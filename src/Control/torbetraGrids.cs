@@ -49,8 +49,8 @@ namespace torbetra.Common.Control
         /// </summary>
         protected void AddButtons(string add, EventHandler onAdd, string delete, EventHandler onDelete)
         {
-            SimpleButton btnAdd = new SimpleButton() { Text = add, Width = 110, Top = caption.Bottom };
-            SimpleButton btnDelete = new SimpleButton() { Text = delete, Width = 110, Top = btnAdd.Bottom + 2 };
+            SimpleButton btnAdd = new SimpleButton() { Text = add, Width = 100, Top = caption.Bottom };
+            SimpleButton btnDelete = new SimpleButton() { Text = delete, Width = 100, Top = btnAdd.Bottom + 2 };
             btnAdd.Click += onAdd;
             btnDelete.Click += onDelete;
             Controls.Add(btnAdd);

@@ -260,6 +260,7 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonPageCollection Pages { get; } = new RibbonPageCollection();
         public RibbonQuickAccessToolbar Toolbar { get; } = new RibbonQuickAccessToolbar();
         public BarManager Manager { get; } = new BarManager();
+
         public void BeginInit() => initCount++;
 
         public void EndInit()

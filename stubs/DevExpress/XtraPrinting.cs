@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
@@ -55,44 +56,65 @@ namespace DevExpress.XtraPrinting
                 document.Print();
         }
 
+        private int PageCount => Math.Max(1, (int)Math.Ceiling(Bottom / PageHeight));
+
+        // A PrintPreviewControl over the document; with no printer installed (it needs one to lay out
+        // pages and, on Mono, stops on a message box) the same pages drawn on a scrolling panel.
         private Form MakePreviewForm()
         {
-            Form form = new Form { Text = "Preview", Size = new Size(800, 900) };
-            PrintPreviewControl preview = new PrintPreviewControl { Dock = DockStyle.Fill, Document = MakeDocument() };
-            form.Controls.Add(preview);
-            form.FormClosed += (s, e) => preview.Document.Dispose();
+            Form form = new Form { Text = "Preview", Size = new Size(850, 900) };
+            if (PrinterSettings.InstalledPrinters.Count > 0)
+            {
+                PrintPreviewControl preview = new PrintPreviewControl { Dock = DockStyle.Fill, Document = MakeDocument() };
+                form.FormClosed += (s, e) => preview.Document.Dispose();
+                form.Controls.Add(preview);
+                return form;
+            }
+            int pages = PageCount;
+            Size page = new Size((int)ClientPageSize.Width + 100, (int)PageHeight + 100);
+            Panel sheets = new Panel { Size = new Size(page.Width, pages * (page.Height + 10)), BackColor = Color.Gray };
+            sheets.Paint += (s, e) =>
+            {
+                for (int i = 0; i < pages; i++)
+                {
+                    e.Graphics.FillRectangle(Brushes.White, 0, i * (page.Height + 10), page.Width, page.Height);
+                    DrawPage(e.Graphics, i, new Point(50, i * (page.Height + 10) + 50));
+                }
+            };
+            Panel scroller = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+            scroller.Controls.Add(sheets);
+            form.Controls.Add(scroller);
             return form;
         }
 
-        // A document that draws the bricks page by page, each page showing its slice of the laid out bricks.
+        // A document that draws the bricks page by page.
         private PrintDocument MakeDocument()
         {
             PrintDocument document = new PrintDocument();
-            try
-            {
-                document.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);
-            }
-            catch (Exception)
-            {
-                // No printer settings here: the printing run gives its own margins.
-            }
+            document.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);
             int page = 0;
             document.BeginPrint += (s, e) => page = 0;
             document.PrintPage += (s, e) =>
             {
-                float top = page * PageHeight;
-                Graphics g = e.Graphics;
-                g.SetClip(new RectangleF(e.MarginBounds.Left, e.MarginBounds.Top, ClientPageSize.Width, PageHeight));
-                g.TranslateTransform(e.MarginBounds.Left, e.MarginBounds.Top - top);
-                foreach (TextBrick brick in bricks)
-                {
-                    if (brick.Rect.Bottom > top && brick.Rect.Top < top + PageHeight)
-                        DrawBrick(g, brick);
-                }
-                page++;
-                e.HasMorePages = page * PageHeight < Bottom;
+                DrawPage(e.Graphics, page++, e.MarginBounds.Location);
+                e.HasMorePages = page < PageCount;
             };
             return document;
+        }
+
+        // Draws the bricks that fall on the page, the page's client area starting at origin.
+        private void DrawPage(Graphics g, int page, Point origin)
+        {
+            float top = page * PageHeight;
+            GraphicsState state = g.Save();
+            g.SetClip(new RectangleF(origin.X, origin.Y, ClientPageSize.Width, PageHeight));
+            g.TranslateTransform(origin.X, origin.Y - top);
+            foreach (TextBrick brick in bricks)
+            {
+                if (brick.Rect.Bottom > top && brick.Rect.Top < top + PageHeight)
+                    DrawBrick(g, brick);
+            }
+            g.Restore(state);
         }
 
         private static void DrawBrick(Graphics g, TextBrick brick)
