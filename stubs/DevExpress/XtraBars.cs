@@ -344,6 +344,7 @@ namespace DevExpress.XtraBars.Ribbon
             button.TextImageRelation = large ? TextImageRelation.ImageAboveText : TextImageRelation.ImageBeforeText;
             button.Enabled = item.Enabled;
             button.Visible = item.Shown;
+            button.Large = large;
             FitButton(button, large);
         }
 
@@ -388,7 +389,8 @@ namespace DevExpress.XtraBars.Ribbon
                     {
                         if (!button.Item.Shown)
                             continue;
-                        bool large = button.Height == LargeHeight;
+                        bool large = button.Large;
+                        FitButton(button, large);
                         if (large && row > 0)
                         {
                             left += columnWidth + 2;
@@ -414,6 +416,7 @@ namespace DevExpress.XtraBars.Ribbon
         {
             public BarItem Item { get; set; }
             public bool InGroup { get; set; }
+            public bool Large { get; set; }
         }
     }
 }
