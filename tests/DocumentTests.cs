@@ -64,7 +64,7 @@ namespace Editor.Tests
             Assert.Contains("<av:Anketa appVersion=\"1.0\"", xml);
 
             Session o = new Session(file);
-            Assert.Equal(file, o.Mediator.FileName);
+            Assert.True(o.View.SaveButton.Enabled);
             Assert.Equal("ООО Ромашка", o.Editor<torbetraBaseEdit>("Anketa", "OrgName").EditValue);
             Assert.Equal("ООО Ромашка", o.Control<SimpleEdit>("ShortName").EditValue);
             Assert.Equal(new DateTime(2020, 3, 15), o.Control<SimpleEdit>("RegDate").EditValue);

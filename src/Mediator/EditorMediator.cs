@@ -78,11 +78,6 @@ namespace torbetra.Common.Mediator
             }
         }
 
-        public string FileName
-        {
-            get { return fileName; }
-        }
-
         /// <summary>
         /// A repeated page added to its grid is selected in the tree.
         /// </summary>
