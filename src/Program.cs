@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using torbetra.Common.Mediator;
@@ -10,7 +11,7 @@ namespace torbetra.Common
     {
         /// <summary>
         /// Loads the settings, registers the models of the Models folder and opens the editor on
-        /// the first model, or on the document given as the argument.
+        /// the first registered model whose file exists, or on the document given as the argument.
         /// </summary>
         [STAThread]
         static void Main(string[] args)
@@ -22,12 +23,14 @@ namespace torbetra.Common
             AppGlobal.Instance.Config.Load();
             AppGlobal.Instance.OrganizationConfig.Load();
             EditorMediator.ImportModels();
-            if (AppGlobal.Instance.Config.ListModelInfo.Count == 0)
+            // A registered model whose file has since been removed is passed over.
+            string modelPath = AppGlobal.Instance.Config.ListModelInfo.Find(m => File.Exists(m.Path)).Path;
+            if (modelPath == null)
             {
                 MessageBox.Show("В папке моделей нет ни одной модели данных", "Ошибка");
                 return;
             }
-            EditorApp app = new EditorApp(EditorMediator.LoadModel(AppGlobal.Instance.Config.ListModelInfo[0].Path));
+            EditorApp app = new EditorApp(EditorMediator.LoadModel(modelPath));
             if (args.Length > 0)
                 app.GetMainForm(args[0]).ShowDialog();
             else

@@ -274,8 +274,14 @@ namespace DevExpress.XtraBars.Ribbon
         {
             collapsed = value;
             expandCollapseItem.Caption = value ? "Expand" : "Collapse";
-            Height = StripHeight + (value ? 24 : GroupHeight + 30);
+            Height = OwnHeight;
         }
+
+        // The ribbon's height is its own, whatever height it is given; a page's groups scroll sideways below them.
+        private int OwnHeight => StripHeight + (collapsed ? 24 : GroupHeight + 30 + SystemInformation.HorizontalScrollBarHeight);
+
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+            => base.SetBoundsCore(x, y, width, OwnHeight, specified);
 
         private void OnStructureChanged(object sender, EventArgs e)
         {
@@ -305,7 +311,7 @@ namespace DevExpress.XtraBars.Ribbon
             {
                 page.Groups.CollectionChanged -= OnStructureChanged;
                 page.Groups.CollectionChanged += OnStructureChanged;
-                TabPage tab = new TabPage(page.Text ?? page.Name ?? string.Empty);
+                TabPage tab = new TabPage(page.Text ?? page.Name ?? string.Empty) { AutoScroll = true };
                 foreach (RibbonPageGroup group in page.Groups)
                 {
                     group.ItemLinks.Changed -= OnStructureChanged;

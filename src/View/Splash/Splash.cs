@@ -6,7 +6,7 @@ using torbetra.Common.ControlModel;
 namespace torbetra.Common.View.Splash
 {
     /// <summary>
-    /// Start screen: shows the program's name, then the main form, and closes with it.
+    /// Start screen: shows the program's name, then the main form, and closes when it is closed.
     /// </summary>
     public class Splash : Form
     {
@@ -26,15 +26,16 @@ namespace torbetra.Common.View.Splash
                 Font = new Font(Font.FontFamily, 16),
                 Text = viewType == ViewType.Editor ? "Анкета. Редактор" : "Анкета. Конструктор"
             });
-            mainForm.FormClosed += (s, e) => Close();
         }
 
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
             Application.DoEvents();
-            mainForm.Show();
-            mainForm.Activate();
+            // A form shown modeless over a modal one takes no input under Mono: the editor runs modal.
+            Hide();
+            mainForm.ShowDialog();
+            Close();
         }
     }
 }
