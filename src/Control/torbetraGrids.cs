@@ -37,7 +37,8 @@ namespace torbetra.Common.Control
             Name = grid.Name;
             caption.Text = grid.Caption;
             caption.Width = grid.WidthCaption;
-            gc.Left = grid.WidthCaption + grid.Interval;
+            // The grid stands right of the caption and of the buttons below it.
+            gc.Left = Controls.OfType<SimpleButton>().Select(b => b.Width).Concat(new[] { grid.WidthCaption }).Max() + grid.Interval;
             gc.Height = Height;
             dt = new DataTable(grid.Name);
             foreach (string column in columns)

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors.Controls
@@ -78,6 +79,9 @@ namespace DevExpress.XtraEditors.Repository
         }
 
         public void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
+
+        // The value that a cell's text stands for; a FormatException when the text is none.
+        internal virtual object ParseText(string text) => text;
         public void RaiseClick(object sender) => Click?.Invoke(sender, EventArgs.Empty);
         protected void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
     }
@@ -102,6 +106,9 @@ namespace DevExpress.XtraEditors.Repository
         public bool IsFloatValue { get; set; } = true;
         public decimal MinValue { get; set; }
         public decimal MaxValue { get; set; }
+
+        internal override object ParseText(string text)
+            => decimal.Parse(text, IsFloatValue ? NumberStyles.Number : NumberStyles.Integer, CultureInfo.CurrentCulture);
     }
 
     public class RepositoryItemCheckEdit : RepositoryItem
@@ -110,6 +117,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemDateEdit : RepositoryItemTextEdit
     {
+        internal override object ParseText(string text) => DateTime.Parse(text, CultureInfo.CurrentCulture).Date;
     }
 
     public class RepositoryItemHyperLinkEdit : RepositoryItemTextEdit

@@ -86,8 +86,10 @@ namespace DevExpress.XtraEditors
         }
     }
 
+    // Grows to fit its caption.
     public class SimpleButton : Button
     {
+        public SimpleButton() => AutoSize = true;
     }
 
     public enum LabelAutoSizeMode
@@ -353,7 +355,7 @@ namespace DevExpress.XtraEditors
             Picker.Checked = value != null;
         }
 
-        private void CommitPicker() => Commit(Picker.Checked ? (object)Picker.Value : null);
+        private void CommitPicker() => Commit(Picker.Checked ? (object)Picker.Value.Date : null);
     }
 
     public class SpinEdit : BaseEdit

@@ -45,6 +45,19 @@ namespace DevExpress.XtraGrid
                     mainView.focusedRow = grid.CurrentCell.RowIndex;
             };
             grid.DataError += (s, e) => e.ThrowException = false;
+            // A cell whose own editor (CustomRowCellEdit) is not its column's gets that editor's cell.
+            grid.DataBindingComplete += (s, e) =>
+            {
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    for (int i = 0; i < row.Cells.Count && mainView != null; i++)
+                    {
+                        RepositoryItem item = mainView.GetEditor(row.Index, ColumnAt(i));
+                        if (item != ColumnAt(i)?.ColumnEdit)
+                            row.Cells[i] = GridView.MakeCell(item);
+                    }
+                }
+            };
             Controls.Add(grid);
             MainView = new GridView();
         }
@@ -128,7 +141,7 @@ namespace DevExpress.XtraGrid
             }
             catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
             {
-                // Not a value of the column's type: the cell keeps its value.
+                // Not a value of the column's type or its editor's: the cell keeps its value.
             }
             pendingRow = row;
             pendingField = column.FieldName;
@@ -393,29 +406,46 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
 
         // The editor of a cell: the item CustomRowCellEdit gives, else the column's ColumnEdit.
-        private RepositoryItem GetEditor(int rowHandle, GridColumn column)
+        internal RepositoryItem GetEditor(int rowHandle, GridColumn column)
         {
+            if (column == null)
+                return null;
             CustomRowCellEditEventArgs e = new CustomRowCellEditEventArgs(rowHandle, column);
             CustomRowCellEdit?.Invoke(this, e);
             return e.RepositoryItem ?? column.ColumnEdit;
         }
 
-        // The editor's EditValueChanging (Cancel refuses the value), the write, EditValueChanged, then CellValueChanged.
+        // The text read as the editor reads it (a FormatException when it reads none), the editor's
+        // EditValueChanging (Cancel refuses the value), the write, EditValueChanged, then CellValueChanged.
         internal void CommitByUser(int rowHandle, GridColumn column, object value)
         {
             DataRow row = GetDataRow(rowHandle);
             if (row == null || IsCellReadOnly(rowHandle, column) || !row.Table.Columns.Contains(column.FieldName))
                 return;
+            RepositoryItem item = GetEditor(rowHandle, column);
+            if (value is string && item != null)
+                value = item.ParseText((string)value);
             object old = row[column.FieldName];
             if (Equals(old, value ?? DBNull.Value))
                 return;
-            RepositoryItem item = GetEditor(rowHandle, column);
             ChangingEventArgs e = new ChangingEventArgs(old, value);
             if (item != null && !item.RaiseEditValueChanging(this, e))
                 return;
             row[column.FieldName] = e.NewValue ?? DBNull.Value;
             item?.RaiseEditValueChanged(this);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, row[column.FieldName]));
+        }
+
+        // The DataGridView cell that edits as the item does: a check box, a drop-down of the combo box's items, else a text box.
+        internal static DataGridViewCell MakeCell(RepositoryItem item)
+        {
+            if (item is RepositoryItemCheckEdit)
+                return new DataGridViewCheckBoxCell();
+            if (!(item is RepositoryItemComboBox))
+                return new DataGridViewTextBoxCell() { Style = { Format = item is RepositoryItemDateEdit ? "d" : string.Empty } };
+            DataGridViewComboBoxCell cell = new DataGridViewComboBoxCell() { DisplayStyle = DataGridViewComboBoxDisplayStyle.ComboBox };
+            cell.Items.AddRange(((RepositoryItemComboBox)item).Items.ToArray());
+            return cell;
         }
 
         private void OnColumnsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -458,8 +488,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             view.Columns.Clear();
             foreach (GridColumn column in Columns.Where(c => c.Visible && c.VisibleIndex >= 0).OrderBy(c => c.VisibleIndex))
             {
-                DataGridViewColumn viewColumn = column.ColumnEdit is RepositoryItemCheckEdit
-                    ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+                DataGridViewColumn viewColumn = new DataGridViewColumn(MakeCell(column.ColumnEdit));
                 viewColumn.Tag = column;
                 viewColumn.Name = column.FieldName;
                 viewColumn.DataPropertyName = column.FieldName;
