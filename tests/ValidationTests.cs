@@ -23,10 +23,13 @@ namespace Editor.Tests
         }
 
         [Fact]
-        public void WholeDocumentCheckReachesOtherPagesUntilTheirPanelOrTheDocumentGoes()
+        public void WholeDocumentCheckReachesOtherShownPagesUntilTheirPanelOrTheDocumentGoes()
         {
             Session s = new Session();
             s.Editor<torbetraBaseEdit>("Anketa", "OrgName").EditValue = "ООО Ромашка";
+            Assert.Empty(ValidationCollection.Validate(s.Report, true));
+
+            s.Editor<torbetraBaseEdit>("Anketa", "HasBranches").EditValue = true;
             Assert.Equal(new[] { OtherPage }, ValidationCollection.Validate(s.Report, true));
 
             s.View.PagePanels.DisposePanel("Page_Branches");

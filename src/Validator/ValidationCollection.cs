@@ -68,7 +68,8 @@ namespace torbetra.Common.Validator
 
         /// <summary>
         /// Checks the fields of the page, and with recursive of the pages below it too; the whole
-        /// report when the page is a Report. Returns "caption: message" for each failing field.
+        /// report when the page is a Report. Returns "caption: message" for each failing field that
+        /// the user can reach.
         /// </summary>
         public static List<string> Validate(Page page, bool recursive)
         {
@@ -76,13 +77,24 @@ namespace torbetra.Common.Validator
             foreach (Item item in items.Where(i => !i.Editor.IsDisposed).ToList())
             {
                 Page owner = item.Control.ParentPage;
-                if (owner != page && !(recursive && IsBelow(owner, page)))
+                if (owner != page && !(recursive && IsBelow(owner, page)) || !IsReachable(item.Control))
                     continue;
                 string error = Validate(item);
                 if (error != null)
                     errors.Add(string.Format("{0}: {1}", item.Control.Caption, error));
             }
             return errors;
+        }
+
+        /// <summary>
+        /// A field on a page that the tree hides, or in a hidden section, cannot be reached to be filled.
+        /// </summary>
+        private static bool IsReachable(BaseControl control)
+        {
+            for (BaseControl c = control; c != null; c = c.Parent)
+                if (c is MetaConrol && !(c as MetaConrol).Visible || c is Page && c.tlItem != null && !c.tlItem.Visible)
+                    return false;
+            return true;
         }
 
         private static bool IsBelow(BaseControl control, Page page)

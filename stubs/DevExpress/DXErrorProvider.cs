@@ -1,6 +1,8 @@
 // Stands in for DevExpress (no registry serves it): the DXErrorProvider error marks, on Windows Forms.
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace DevExpress.XtraEditors.DXErrorProvider
@@ -26,11 +28,13 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         void GetError(ErrorInfo info);
     }
 
-    // Keeps the texts and shows the marks with a WinForms ErrorProvider.
+    // Keeps the texts and shows each as a mark, the error icon with its text as a tooltip, inside its
+    // control right of the control's parts, so that the mark takes no place in the layout around it.
     public class DXErrorProvider : Component
     {
-        private readonly ErrorProvider provider = new ErrorProvider { BlinkStyle = ErrorBlinkStyle.NeverBlink };
+        private readonly ToolTip tip = new ToolTip();
         private readonly Dictionary<Control, string> errors = new Dictionary<Control, string>();
+        private readonly Dictionary<Control, PictureBox> marks = new Dictionary<Control, PictureBox>();
 
         public DXErrorProvider()
         {
@@ -38,11 +42,7 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 
         public DXErrorProvider(ContainerControl parentControl) => ContainerControl = parentControl;
 
-        public ContainerControl ContainerControl
-        {
-            get { return provider.ContainerControl; }
-            set { provider.ContainerControl = value; }
-        }
+        public ContainerControl ContainerControl { get; set; }
 
         public bool HasErrors => errors.Count > 0;
 
@@ -50,11 +50,24 @@ namespace DevExpress.XtraEditors.DXErrorProvider
         {
             if (control == null)
                 return;
+            PictureBox mark;
+            if (marks.TryGetValue(control, out mark))
+            {
+                marks.Remove(control);
+                mark.Dispose();
+            }
             if (string.IsNullOrEmpty(errorText))
+            {
                 errors.Remove(control);
-            else
-                errors[control] = errorText;
-            provider.SetError(control, errorText ?? string.Empty);
+                return;
+            }
+            errors[control] = errorText;
+            Control last = control.Controls.Cast<Control>().OrderBy(c => c.Right).LastOrDefault();
+            mark = new PictureBox { Image = new Bitmap(SystemIcons.Error.ToBitmap(), 16, 16), Size = new Size(16, 16) };
+            mark.Location = last == null ? new Point(control.Width - 16, 0) : new Point(last.Right + 4, last.Top + (last.Height - 16) / 2);
+            tip.SetToolTip(mark, errorText);
+            control.Controls.Add(mark);
+            marks[control] = mark;
         }
 
         public string GetError(Control control)
@@ -65,15 +78,14 @@ namespace DevExpress.XtraEditors.DXErrorProvider
 
         public void ClearErrors()
         {
-            foreach (Control control in errors.Keys)
-                provider.SetError(control, string.Empty);
-            errors.Clear();
+            foreach (Control control in errors.Keys.ToList())
+                SetError(control, null);
         }
 
         protected override void Dispose(bool disposing)
         {
             if (disposing)
-                provider.Dispose();
+                tip.Dispose();
             base.Dispose(disposing);
         }
     }
