@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography.Pkcs;
+using System.Text.RegularExpressions;
 using torbetra.Common.Control;
 using Xunit;
 
@@ -74,15 +75,21 @@ namespace Editor.Tests
         }
 
         [Fact]
-        public void PrintedTextHoldsPageCaptionsAndFieldsWithTheirValues()
+        public void PrintedTextHoldsThePagesOfTheDocumentWithFieldsAndGridRows()
         {
             Session s = new Session();
-            s.Editor<torbetraBaseEdit>("Anketa", "OrgName").EditValue = "ООО Ромашка";
+            Assert.DoesNotContain("Дополнительные сведения", s.Mediator.CreatePrintDocument().Text);
+            DocumentTests.Fill(s);
+            s.Editor<torbetraGridAddedPage>("Page_Grids", "Offices").NewPage();
+
             string text = s.Mediator.CreatePrintDocument().Text;
             Assert.StartsWith("Анкета организации", text);
             Assert.Contains("Наименование организации: ООО Ромашка", text);
-            Assert.Contains("Таблицы", text);
-            Assert.DoesNotContain("Дополнительные сведения", text);
+            Assert.Contains("Есть филиалы: Да", text);
+            Assert.Contains("Прибыль\t60", text);
+            Assert.Contains("Чай\t12,5\t3", text);
+            Assert.Contains("Название офиса: Центральный", text);
+            Assert.Equal(2, Regex.Matches(text, "Сотрудников в офисе:").Count);
         }
     }
 }

@@ -211,7 +211,8 @@ namespace torbetra.Common.Mediator
         }
 
         /// <summary>
-        /// The captions of the loaded pages, each followed by its fields' captions and values.
+        /// What the document holds, in its order: the pages' captions, each followed by its fields'
+        /// captions and values and its grids' rows.
         /// </summary>
         public PrintingSystem CreatePrintDocument()
         {
@@ -224,27 +225,61 @@ namespace torbetra.Common.Mediator
 
         private void AppendPage(Page page, StringBuilder text)
         {
-            if (!view.IsLoadPage(page))
+            // The pages that EditorViewSerializer writes: one that is not mandatory once loaded;
+            // the others are loaded here as they are to be saved.
+            if (!page.IsMandatoryToFill && !view.IsLoadPage(page))
                 return;
+            view.GetPage(page);
             text.AppendLine(page.Caption);
-            AppendControls(page.Children, text);
+            AppendControls(page, page.Children, text);
             text.AppendLine();
         }
 
-        private void AppendControls(System.Collections.Generic.List<BaseControl> controls, StringBuilder text)
+        private void AppendControls(Page page, System.Collections.Generic.List<BaseControl> controls, StringBuilder text)
         {
             foreach (BaseControl control in controls)
             {
                 if (control is Page)
                     AppendPage(control as Page, text);
-                else if (control is GridAddedPage)
-                    foreach (Page page in control.Children.Skip(1))
-                        AppendPage(page, text);
                 else if (control is MetaConrol && (control as MetaConrol).Visible)
-                    AppendControls(control.Children, text);
+                    AppendControls(page, control.Children, text);
                 else if (control is SimpleEdit || control is ControlModel.ComboBox)
-                    text.AppendLine(string.Format("{0}: {1}", control.Caption, control.EditValue));
+                    text.AppendLine(string.Format("{0}: {1}", control.Caption, PrintedValue(control.EditValue)));
+                else if (control is MetaGrid)
+                {
+                    text.AppendLine(control.Caption);
+                    foreach (BaseGrid table in (control as MetaGrid).Tables)
+                        AppendGrid(page, table, text);
+                }
+                else if (control is BaseGrid)
+                {
+                    AppendGrid(page, control as BaseGrid, text);
+                    if (control is GridAddedPage)
+                        foreach (Page sheet in control.Children.Skip(1))
+                            AppendPage(sheet, text);
+                }
             }
+        }
+
+        /// <summary>
+        /// The grid's caption, then a line per row with its cells' values, tab-separated.
+        /// </summary>
+        private void AppendGrid(Page page, BaseGrid grid, StringBuilder text)
+        {
+            text.AppendLine(grid.Caption);
+            System.Data.DataTable dt = (System.Data.DataTable)((torbetraGridBase)view.GetControl(page.Name, grid.Name)).gc.DataSource;
+            foreach (System.Data.DataRow row in dt.Rows)
+                text.AppendLine(string.Join("\t", row.ItemArray.Select(PrintedValue)));
+        }
+
+        /// <summary>
+        /// A value as the document writes it: a flag as its word, a date without its time.
+        /// </summary>
+        private static object PrintedValue(object value)
+        {
+            if (value is bool)
+                return new YesNoClass(null, (bool)value);
+            return value is DateTime ? ((DateTime)value).ToShortDateString() : value;
         }
 
         private void AskSign(string certificateFile)
@@ -258,11 +293,14 @@ namespace torbetra.Common.Mediator
 
         private string AskPassword()
         {
-            Form form = new Form() { Text = "Пароль сертификата", Width = 300, Height = 120, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent };
-            TextBox box = new TextBox() { Left = 10, Top = 10, Width = 260, UseSystemPasswordChar = true };
-            Button ok = new Button() { Text = "OK", Left = 195, Top = 40, DialogResult = DialogResult.OK };
-            form.Controls.AddRange(new System.Windows.Forms.Control[] { box, ok });
+            Form form = new Form() { Text = "Пароль сертификата", Width = 300, Height = 150, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent };
+            Label label = new Label() { Text = "Введите пароль сертификата:", Left = 10, Top = 10, AutoSize = true };
+            TextBox box = new TextBox() { Left = 10, Top = 30, Width = 260, UseSystemPasswordChar = true };
+            Button ok = new Button() { Text = "OK", Left = 110, Top = 60, DialogResult = DialogResult.OK };
+            Button cancel = new Button() { Text = "Отмена", Left = 195, Top = 60, DialogResult = DialogResult.Cancel };
+            form.Controls.AddRange(new System.Windows.Forms.Control[] { label, box, ok, cancel });
             form.AcceptButton = ok;
+            form.CancelButton = cancel;
             return form.ShowDialog(view) == DialogResult.OK ? box.Text : null;
         }
 

@@ -74,7 +74,15 @@ namespace torbetra.Common.Mediator
 
         public void WriteXml(XmlWriter writer)
         {
-            writer.WriteString((bool)EditValue ? Yes : No);
+            writer.WriteString(ToString());
+        }
+
+        /// <summary>
+        /// The word that WriteXml writes.
+        /// </summary>
+        public override string ToString()
+        {
+            return (bool)EditValue ? Yes : No;
         }
 
         /// <summary>

@@ -157,21 +157,28 @@ namespace DevExpress.XtraPrinting
             }
         }
 
-        // Adds a text brick below what was drawn before; rect's Y is relative to that point.
-        // A brick that would cross a page end starts on the next page.
+        // Adds the text below what was drawn before, a brick per line; rect's Y is relative to that
+        // point. A line that would cross a page end starts on the next page.
         public TextBrick DrawString(string text, RectangleF rect)
         {
             float pageHeight = ps.PageHeight;
             float y = ps.Bottom + rect.Y;
-            float offset = y % pageHeight;
-            if (rect.Height <= pageHeight && offset + rect.Height > pageHeight)
-                y += pageHeight - offset;
-            TextBrick brick = new TextBrick { Text = text, Rect = new RectangleF(rect.X, y, rect.Width, rect.Height), Font = Font };
-            brick.StringFormat = StringFormat;
-            brick.BackColor = BackColor;
-            brick.BorderWidth = BorderWidth;
-            ps.Bricks.Add(brick);
-            return brick;
+            TextBrick first = null;
+            foreach (string line in (text ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
+            {
+                float height = MeasureString(line.Length == 0 ? " " : line, (int)rect.Width).Height;
+                float offset = y % pageHeight;
+                if (height <= pageHeight && offset + height > pageHeight)
+                    y += pageHeight - offset;
+                TextBrick brick = new TextBrick { Text = line, Rect = new RectangleF(rect.X, y, rect.Width, height), Font = Font };
+                brick.StringFormat = StringFormat;
+                brick.BackColor = BackColor;
+                brick.BorderWidth = BorderWidth;
+                ps.Bricks.Add(brick);
+                first = first ?? brick;
+                y += height;
+            }
+            return first;
         }
     }
 
