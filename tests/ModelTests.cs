@@ -11,10 +11,11 @@ namespace Editor.Tests
     public class ModelTests
     {
         [Fact]
-        public void RefreshingTwiceRegistersTheModelOnceAndPassesOverOtherFiles()
+        public void RefreshingTwiceRegistersTheModelOnceAndPassesOverOtherFilesAndDropsGoneOnes()
         {
             string junk = Path.Combine(AppGlobal.Instance.Config.ModelsPath, "notes.txt");
             File.WriteAllText(junk, "not a model");
+            AppGlobal.Instance.Config.AddModel("Anketa", Path.Combine(AppGlobal.Instance.Config.ModelsPath, "Gone.xml"), "1.0", "Анкета организации");
             try
             {
                 EditorMediator.ImportModels();

@@ -95,10 +95,13 @@ namespace torbetra.Common.Mediator
         }
 
         /// <summary>
-        /// Registers each model file of the Models folder; a file that is not a model is passed over.
+        /// Drops the entries whose file is gone, then registers each model file of the Models folder;
+        /// a file that is not a model is passed over.
         /// </summary>
         public static void ImportModels()
         {
+            AppGlobal.Instance.Config.ListModelInfo.RemoveAll(m => !File.Exists(m.Path));
+            AppGlobal.Instance.Config.Save();
             foreach (string path in Directory.GetFiles(AppGlobal.Instance.Config.ModelsPath))
             {
                 Report report;

@@ -387,7 +387,7 @@ namespace DevExpress.XtraBars.Ribbon
             }
             foreach (TabPage tab in tabs.TabPages)
             {
-                int groupX = 2;
+                int groupX = 2 + tab.AutoScrollPosition.X;
                 foreach (Control box in tab.Controls)
                 {
                     int left = 6, row = 0, columnWidth = 0;
