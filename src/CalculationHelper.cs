@@ -17,7 +17,7 @@ namespace torbetra.Common
     {
         public Dictionary<String, GridCellItem> Cells = new Dictionary<String, GridCellItem>();
         public Dictionary<String, GridAddedRowColumn> Columns = new Dictionary<string, GridAddedRowColumn>();
-        public Dictionary<String, GridCellItem> Formulas = new Dictionary<String, GridCellItem>();
+        public Dictionary<GridCellItem, String> Formulas = new Dictionary<GridCellItem, String>();
 
         /// <summary>
         /// Maps each grid to its DataTable; SetCellValue and CalcRange write and read values
@@ -35,7 +35,7 @@ namespace torbetra.Common
         /// </summary>
         private readonly string[] begin_chars = new string[] { "^", @"[\s+\-*/)]{1}" };
         private readonly string[] end_chars = new string[] { "$", @"[\s+\-*/)]{1}" };
-        private readonly string[] funcs = new string[] { "sum", "avg", "count" };
+        private readonly string[] funcs = new string[] { "sum", "avg", "count", "min", "max" };
         /// <summary>
         /// A single name, or two names joined by ':' for a cell range.
         /// </summary>
@@ -70,9 +70,10 @@ namespace torbetra.Common
             // An empty or null formula always passes.
             if ((formula ?? String.Empty) == String.Empty) return true;
             try{
-                // Adding the grid may throw on duplicate names; the message is shown and the
-                // formula rejected.
-                this.AddToCollection(Grid, null);
+                // Adding a grid not yet registered may throw on duplicate names; the message is
+                // shown and the formula rejected. A registered grid keeps its DataTable.
+                if (!Grid2DT.ContainsKey(Grid))
+                    this.AddToCollection(Grid, null);
             }
             catch(Exception ex){
                 MessageBox.Show(ex.Message.ToString()); return false;
@@ -82,11 +83,11 @@ namespace torbetra.Common
 
             // Strips function names and splits on operators, leaving the bare names, each of which
             // must be exactly one cell or one column.
-            string[] arr = ExpandedFormula.Replace("sum", "")
-                                          .Replace("avg", "")
-                                          .Replace("min", "")
-                                          .Replace("max", "")
-                                          .Replace("count", "").Split(new char[] { '(', ')', '*', '/', '+', '-', ':' });
+            string[] arr = ExpandedFormula.Replace("sum(", "(")
+                                          .Replace("avg(", "(")
+                                          .Replace("min(", "(")
+                                          .Replace("max(", "(")
+                                          .Replace("count(", "(").Split(new char[] { '(', ')', '*', '/', '+', '-', ':' });
             
             foreach (string str in arr)
             {
@@ -106,7 +107,7 @@ namespace torbetra.Common
             return true;
         }
 
-        public void GetAllCellsAndColumns(BaseGrid Grid, Dictionary<String, GridCellItem> Cells, Dictionary<String, GridAddedRowColumn> Columns, Dictionary<String, GridCellItem> Formulas)
+        public void GetAllCellsAndColumns(BaseGrid Grid, Dictionary<String, GridCellItem> Cells, Dictionary<String, GridAddedRowColumn> Columns, Dictionary<GridCellItem, String> Formulas)
         {
             if (Grid is MetaGrid)
             {
@@ -133,7 +134,7 @@ namespace torbetra.Common
                     {
                         Cells.Add(cell.Name, cell);
                         if ((cell.FormulaForCalculating ?? String.Empty) != String.Empty)
-                            Formulas.Add(CalculateFormula(cell.FormulaForCalculating, true), cell);
+                            Formulas.Add(cell, CalculateFormula(cell.FormulaForCalculating, true));
                     }
                 }
             }
@@ -173,26 +174,26 @@ namespace torbetra.Common
                 cell_name = sender as string;
             else return;
 
-            foreach (KeyValuePair<String, GridCellItem> frm in Formulas)
+            foreach (KeyValuePair<GridCellItem, String> frm in Formulas)
             {
-                // Plain substring test, so a name like A1 also matches formulas holding A10; those
-                // extra recalculations are harmless.
-                if (frm.Key.Contains(cell_name.Trim()))
+                // Whole names only, so A1 does not match formulas holding A10.
+                if (Regex.IsMatch(frm.Value, @"\b" + Regex.Escape(cell_name.Trim()) + @"\b"))
                 {
-                    RecalcCellValue(frm.Value);
+                    RecalcCellValue(frm.Key);
                 }
             }
         }
         public void RecalcCellValue(GridCellItem cell)
         {
             // Gets the formula with cells replaced by numbers; "NaN" or empty leaves the cell
-            // value unevaluated.
+            // value unevaluated, else the cell holds the number that formulas over it read.
             cell.EditValue = CalculateFormula(cell.FormulaForCalculating);
             if (cell.EditValue.ToString() != "NaN" && cell.EditValue.ToString() != "")
             {
                 // Commas become dots so NCalc can read decimals written with a comma separator.
                 var ev = ((object)(new NCalc.Expression(cell.EditValue.ToString().Replace(',', '.')).Evaluate())).ToString();
                 decimal ev_result = 0; decimal.TryParse(ev, out ev_result);
+                cell.EditValue = ev_result;
                 this.SetCellValue(cell, ev_result);
             }
         }
@@ -201,7 +202,7 @@ namespace torbetra.Common
 
 
         /// <summary>
-        /// Builds 2 x 3 x 2 x 2 = 24 patterns, one per start, function, argument form and end, and
+        /// Builds 2 x 5 x 2 x 2 = 40 patterns, one per start, function, argument form and end, and
         /// applies each in turn.
         /// </summary>
         private string CalculateFormula(String formula, bool OnlyExpandFormula = false)
@@ -244,7 +245,7 @@ namespace torbetra.Common
         {
             string[] exp = new string[] { "sum", "avg", "min", "max", "count" };
             for (int i = 0; i < exp.Length; i++)
-                formula = formula.Replace(exp[i], "");
+                formula = formula.Replace(exp[i] + "(", "(");
 
             string[] arr = formula.Split(new char[] { '(', ')', '*', '/', '+', '-' });
 
@@ -261,7 +262,7 @@ namespace torbetra.Common
                     // here.
                     var tmp = (this.Cells[_str].EditValue ?? "") + "";
                     if (Decimal.TryParse(tmp.Replace('.', ',').TrimEnd(new char[] {','}), out result))
-                        formula = formula.Replace(_str, result.ToString());
+                        formula = Regex.Replace(formula, @"\b" + Regex.Escape(_str) + @"\b", result.ToString());
                     else
                         return "NaN";
                 }
@@ -294,7 +295,9 @@ namespace torbetra.Common
                     {
                         if (gc[key].Value == "sum"
                          || gc[key].Value == "count"
-                         || gc[key].Value == "avg")
+                         || gc[key].Value == "avg"
+                         || gc[key].Value == "min"
+                         || gc[key].Value == "max")
                         {
                             func = gc[key].Value;
                         }
@@ -317,6 +320,7 @@ namespace torbetra.Common
         private string CalcRange(String S1, String S2, String func, bool OnlyExpandFormula)
         {
             decimal res = 0; decimal count = 0;
+            decimal min = decimal.MaxValue; decimal max = decimal.MinValue;
             decimal tmp;
             string result = "";
 
@@ -327,6 +331,8 @@ namespace torbetra.Common
 
                 else
                 {
+                    // A single cell's name is no column to run over, so the function gives no result.
+                    if (!this.Columns.ContainsKey(S1)) return "NaN";
                     foreach (DictionaryEntry dt in Grid2DT)
                     {
                         if (dt.Key is GridAddedRow)
@@ -344,6 +350,7 @@ namespace torbetra.Common
                                     {
                                         res = res + tmp;
                                         count++;
+                                        min = Math.Min(min, tmp); max = Math.Max(max, tmp);
                                     }
                                     else
                                     {
@@ -422,6 +429,7 @@ namespace torbetra.Common
                                             {
                                                 res += tmp;
                                                 count++;
+                                                min = Math.Min(min, tmp); max = Math.Max(max, tmp);
                                             }
                                             else
                                             {
@@ -450,6 +458,11 @@ namespace torbetra.Common
                 if (count == 0) return "NaN";
                 return Convert.ToString(res / count);
             }
+            else if (func == "min" || func == "max")
+            {
+                if (count == 0) return "NaN";
+                return Convert.ToString(func == "min" ? min : max);
+            }
             return "NaN";
         }
 
@@ -472,7 +485,7 @@ namespace torbetra.Common
 
             repositoryItem.EditValueChanging += (sender, args) =>
             {
-                this.UpdateTotal(col, args);
+                this.UpdateTotal(col.Name, args);
             };
         }
     }

@@ -48,10 +48,12 @@ namespace torbetra.Common
             // back the defaults.
             if (!System.IO.File.Exists(fname))
                 this.Save();
-            FileStream fs = new FileStream(fname, FileMode.Open);
-            XmlSerializer xs = new XmlSerializer(typeof(ModelConfig));
-            ModelConfig loadedConfig = (ModelConfig)xs.Deserialize(fs);
-            fs.Close();
+            ModelConfig loadedConfig;
+            using (FileStream fs = new FileStream(fname, FileMode.Open))
+            {
+                XmlSerializer xs = new XmlSerializer(typeof(ModelConfig));
+                loadedConfig = (ModelConfig)xs.Deserialize(fs);
+            }
             // Only these two fields are copied because the deserializer builds a separate
             // instance.
             this.ModelsPath = loadedConfig.ModelsPath;

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using torbetra.Common;
 using torbetra.Common.Control;
 using torbetra.Common.ControlModel;
@@ -15,6 +16,9 @@ namespace Editor.Tests
         {
             string junk = Path.Combine(AppGlobal.Instance.Config.ModelsPath, "notes.txt");
             File.WriteAllText(junk, "not a model");
+            string foreign = Path.Combine(AppGlobal.Instance.Config.ModelsPath, "Foreign.xml");
+            File.WriteAllText(foreign, Regex.Replace(File.ReadAllText(Session.ModelPath), "<DefaultValue z:Type=\"[^\"]*OrganizationDataItem\".*?</DefaultValue>",
+                "<DefaultValue z:Type=\"System.TimeSpan\" z:Assembly=\"0\">PT1H</DefaultValue>"));
             AppGlobal.Instance.Config.AddModel("Anketa", Path.Combine(AppGlobal.Instance.Config.ModelsPath, "Gone.xml"), "1.0", "Анкета организации");
             try
             {
@@ -24,6 +28,7 @@ namespace Editor.Tests
             finally
             {
                 File.Delete(junk);
+                File.Delete(foreign);
             }
             ModelConfig saved = new ModelConfig();
             saved.Load();

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -13,7 +14,7 @@ namespace Editor.Tests
 {
     /// <summary>
     /// Starts the editor as EditorApp does: the settings and models as Program loads them, then an
-    /// EditorView with its EditorMediator on the sample model.
+    /// EditorView with its EditorMediator on the sample model, changed first by change if given.
     /// </summary>
     public class Session
     {
@@ -32,11 +33,14 @@ namespace Editor.Tests
             EditorMediator.ImportModels();
         }
 
-        public Session(string document = "")
+        public Session(string document = "", Action<Report> change = null)
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
             View = new EditorView();
-            Mediator = new EditorMediator(View, EditorMediator.LoadModel(ModelPath), document);
+            Report report = EditorMediator.LoadModel(ModelPath);
+            if (change != null)
+                change(report);
+            Mediator = new EditorMediator(View, report, document);
         }
 
         public Report Report

@@ -137,7 +137,7 @@ namespace torbetra.Common.ControlModel
                 BaseControl parent = this.Parent;
                 while (true)
                 {
-                    if (parent is Page)
+                    if (parent == null || parent is Page)
                         return parent as Page;
                     parent = parent.Parent;
                 }
@@ -295,12 +295,13 @@ namespace torbetra.Common.ControlModel
         }
 
         /// <summary>
-        /// Unlike the parameterless constructor, this one only creates Children. The counter is not
-        /// advanced, IsMandatoryToFill stays false and EditorValidators stays null.
+        /// Unlike the parameterless constructor, this one only creates Children and an empty
+        /// EditorValidators. The counter is not advanced and IsMandatoryToFill stays false.
         /// </summary>
         public BaseControl(bool IsReportChild)
         {
             this.Children = new List<BaseControl>();
+            this.EditorValidators = new List<IValidationItem>();
         }
 
         public override string ToString()
@@ -365,13 +366,13 @@ namespace torbetra.Common.ControlModel
         }
 
         /// <summary>
-        /// This sets Parent on this instance before copying, so the original and the copy both end
-        /// up with the given parent.
+        /// The copy gets the given parent; the original keeps its own.
         /// </summary>
         public virtual object Clone(BaseControl parent)
         {
-            this.Parent = parent;
-            return this.Clone();
+            BaseControl copy = (BaseControl)this.Clone();
+            copy.Parent = parent;
+            return copy;
         }
 
         /// <summary>

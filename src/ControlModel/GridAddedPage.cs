@@ -105,11 +105,12 @@ namespace torbetra.Common.ControlModel
             Page c = (Page)this.Children[0].Clone();
             
             // MemberwiseClone shares references, so Children and Columns are rebuilt to avoid
-            // sharing lists with the original. The Page property still points to the original's
-            // page.
+            // sharing lists with the original, and the Page property points to the copy's page.
             var g = ((GridAddedPage)base.MemberwiseClone());
             g.Children = new List<BaseControl>();
             g.Children.Add(c);
+            g.Page = c;
+            c.Parent = g;
             g.Columns = new GridAddedPageColumnCollection(g);
 
             foreach (GridAddedPageColumn r in this.Columns)

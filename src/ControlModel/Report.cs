@@ -27,7 +27,7 @@ namespace torbetra.Common.ControlModel
             }
             set
             {
-                _guid = System.Guid.NewGuid().ToString();
+                _guid = value;
             }
         }
 
