@@ -1,8 +1,11 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using torbetra.Common.Control;
 using torbetra.Common.ControlModel;
+using torbetra.Common.Mediator;
 using Xunit;
 
 namespace Editor.Tests
@@ -92,6 +95,27 @@ namespace Editor.Tests
             Assert.Equal(7m, offices.Children[1].Children[1].EditValue);
             Assert.True(o.View.IsLoadPage(o.Control<Page>("Page_Optional")));
             Assert.Equal("заметка", o.Control<SimpleEdit>("Notes").EditValue);
+        }
+
+        [Fact]
+        public void ReadingADocumentIntoTheFormLeavesAsManySheetsAsTheDocumentHolds()
+        {
+            Session s = new Session();
+            var pages = s.Editor<torbetraGridAddedPage>("Page_Grids", "Offices");
+            s.View.LoadPage(pages.NewPage());
+            EditorViewSerializer serializer = new EditorViewSerializer();
+            MemoryStream stream = new MemoryStream();
+            serializer.Serialize(XmlWriter.Create(stream), s.View, s.Report, s.Report.SerialaizerConfig);
+            pages.NewPage();
+            pages.NewPage();
+
+            stream.Position = 0;
+            XmlReader reader = XmlReader.Create(stream);
+            reader.MoveToContent();
+            serializer.Deserialize(reader, s.View, s.Report);
+            Assert.Equal(2, s.Control<GridAddedPage>("Offices").Children.Count);
+            Assert.Equal(1, ((DataTable)pages.gc.DataSource).Rows.Count);
+            Assert.Single(s.Control<Page>("Page_Grids").tlItem.Nodes);
         }
     }
 }

@@ -50,6 +50,14 @@ namespace Editor.Tests
                 cms.CheckSignature(true);
                 Assert.Equal("CN=Test", cms.SignerInfos[0].Certificate.Subject);
             }
+
+            string other = Path.Combine(torbetra.Utils.Config.GetAppPath(), "temp", "other", "kept.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(other));
+            File.WriteAllText(other, "another editor's");
+            s.View.Show();
+            s.View.Close();
+            Assert.True(File.Exists(other));
+            Assert.False(Directory.Exists(torbetra.Utils.Config.GetTempPath()));
         }
 
         [Fact]

@@ -337,7 +337,7 @@ namespace torbetra.Common.Mediator
         /// </summary>
         public void SavePacket(string path)
         {
-            string dir = Path.Combine(Config.GetAppPath(), "temp", Guid.NewGuid().ToString());
+            string dir = Path.Combine(Config.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             string name = string.IsNullOrEmpty(fileName) ? Report.SerializingTag : Path.GetFileNameWithoutExtension(fileName);
             byte[] document = SerializeDocument();

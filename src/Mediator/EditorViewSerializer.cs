@@ -102,6 +102,7 @@ namespace torbetra.Common.Mediator
 			}
 			catch (System.Exception)
 			{
+				reader.Close();
 				MessageBox.Show("Данный документ не может быть открыт, так как модель данных не соответствует отчету", "Ошибка");
 				return;
 			}
@@ -830,10 +831,11 @@ namespace torbetra.Common.Mediator
 			}
 			// Pages left over from before loading, beyond the number that were saved, are removed
 			// from the table, the panel set and the tree so the form matches the file.
-			while (i < dt.Rows.Count)
+			while (i <= dt.Rows.Count)
 			{
 				dt.Rows.Remove(dt.Rows[i - 1]);
-				form.PagePanels.RemovePanel((grid.Children[i].tlItem.Tag as BaseControl).Name);
+				if (form.PagePanels.PanelExists(grid.Children[i].Name))
+					form.PagePanels.RemovePanel((grid.Children[i].tlItem.Tag as BaseControl).Name);
 				grid.Children[i].tlItem.TreeList.DeleteNode(grid.Children[i].tlItem);
 				grid.Children[i].Remove();
 			}

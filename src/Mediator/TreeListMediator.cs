@@ -148,17 +148,23 @@ namespace torbetra.Common.Mediator
                     {
                        this.formMediator.View.tlControls.DeleteNode(gridAddedPage.Children[gIndex].tlItem);
 
+                       this.list_page.Remove(gridAddedPage.Children[gIndex] as Page);
+                       this.list_control.Remove(gridAddedPage.Children[gIndex]);
                        gridAddedPage.Children[gIndex].Remove();
                     }
                 }
 
                 this.formMediator.View.tlControls.DeleteNode(control.tlItem);
+                this.list_page.Remove(control as Page);
+                this.list_control.Remove(control);
             }
         }
 
         public void RefreshTreeList()
         {
             this.formMediator.View.tlControls.ClearNodes();
+            this.list_control.Clear();
+            this.list_page.Clear();
 
             this.rootNode = null;
  
@@ -190,8 +196,10 @@ namespace torbetra.Common.Mediator
 
                 PageVisibleChange();
 
+                this.formMediator.Report.ControlAdded -= new torbetraControlsEventHandler(this.Report_ControlAdded);
                 this.formMediator.Report.ControlAdded += new torbetraControlsEventHandler(this.Report_ControlAdded);
 
+                this.formMediator.Report.MetaData.ListAdded -= new AddListHandler(MetaData_ListAdded);
                 this.formMediator.Report.MetaData.ListAdded += new AddListHandler(MetaData_ListAdded);
             }
 
@@ -389,10 +397,12 @@ namespace torbetra.Common.Mediator
         
         
         private void AddHandlerCheck_Changed (SimpleEdit editor, Page p)
-        { editor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(torbetra_Check_Changed);}
+        { editor.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(torbetra_Check_Changed);
+          editor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(torbetra_Check_Changed);}
       
         private void AddHandlerComboBox_Changed(ComboBox editor, Page p)
-        { editor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(torbetra_ComboBox_Changed);}
+        { editor.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(torbetra_ComboBox_Changed);
+          editor.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(torbetra_ComboBox_Changed);}
 
         private void torbetra_Check_Changed(object sender, EventArgs e)
         {
@@ -408,7 +418,7 @@ namespace torbetra.Common.Mediator
                     {
                         Node = (control as Page).tlItem;
 
-                        if (se.EditValue != null)
+                        if (se.EditValue != null && Node != null)
                         { 
                         if (se.EditValue.ToString().Trim() == (control as Page).IsChecked.ToString().Trim())
                         { Node.Visible = (control as Page).IsVisible; }
@@ -435,6 +445,8 @@ namespace torbetra.Common.Mediator
                     if ((control as Page).ListControl == sender)
                     {
                         Node = (control as Page).tlItem;
+                        if (Node == null)
+                            continue;
 
                         if ((sender as ComboBox).EditValue != null)
                         {

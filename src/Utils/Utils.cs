@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 
 namespace torbetra.Utils
@@ -11,6 +12,14 @@ namespace torbetra.Utils
         public static string GetAppPath()
         {
             return AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        /// <summary>
+        /// This program's own work folder under "temp", apart from those of other running editors.
+        /// </summary>
+        public static string GetTempPath()
+        {
+            return Path.Combine(GetAppPath(), "temp", Process.GetCurrentProcess().Id.ToString());
         }
     }
 

@@ -83,6 +83,8 @@ namespace torbetra.Common.View
             {
                 if (bs is SimpleEdit && !string.IsNullOrEmpty((bs as SimpleEdit).SourceControlName))
                     Remove(bs as SimpleEdit);
+                if (bs is torbetra.Common.ControlModel.ComboBox && !string.IsNullOrEmpty((bs as torbetra.Common.ControlModel.ComboBox).SourceControlName))
+                    Remove(bs as torbetra.Common.ControlModel.ComboBox);
             }));
         }
 

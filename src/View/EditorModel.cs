@@ -69,7 +69,8 @@ namespace torbetra.Common.View
               _report = value;
               // The order matters here: the flat control list must be filled before
               // dependantControls is set up and before the events look it up. Setting a new report
-              // adds to basecontrols without clearing it first.
+              // drops the controls of the one before.
+              basecontrols.Clear();
               GetChildren(_report);
               dependantControls.Init(value);
               GetEvents();
@@ -379,8 +380,8 @@ namespace torbetra.Common.View
                 window.ContentPanel.Controls.Add(page_panel);
                 ShowElement(page_panel, page, page.tlItem);
             }
-            // Handlers are rewired on every call, even when the panel already exists, so
-            // PropertyChanged subscriptions build up with each call.
+            // Handlers are rewired on every call, even when the panel already exists; each is
+            // dropped before it is added, so a control keeps one subscription of each.
             GetEvents();
         }
         
@@ -417,8 +418,9 @@ namespace torbetra.Common.View
             XtraUserControl editor = null;
             foreach (var child in children)
             {
-                // A handler is added each time a page is built, and the same child can be reached
-                // again when the page is rebuilt after being cleared.
+                // A handler is added each time a page is built; the one of an earlier build, before
+                // the page was cleared, is dropped first.
+                child.PropertyChanged -= new PropertyChangedEventHandler(torbetra_ControlEditValue_Changed);
                 child.PropertyChanged += new PropertyChangedEventHandler(torbetra_ControlEditValue_Changed);
                
                 child.Parent = p;
@@ -658,6 +660,7 @@ namespace torbetra.Common.View
 
         private void AddHandlerComboBox_Changed(ComboBox editor)
         {
+            editor.PropertyChanged -= new PropertyChangedEventHandler(torbetra_ComboBox_Changed);
             editor.PropertyChanged += new PropertyChangedEventHandler(torbetra_ComboBox_Changed);
         }
 
@@ -675,6 +678,7 @@ namespace torbetra.Common.View
         /// </summary>
         private void AddHandlerCheckBox_CheckedChanged(SimpleEdit editor)
         {
+            editor.PropertyChanged -= new PropertyChangedEventHandler(torbetra_Checked_Changed);
             editor.PropertyChanged += new PropertyChangedEventHandler(torbetra_Checked_Changed);
         }
 
@@ -702,9 +706,10 @@ namespace torbetra.Common.View
                     break;
                 case SimpleDataType.Bool:
                     editor = new torbetraCheckEdit();
-                    // A new checkbox starts with a null value, so Check_Change treats it as unset
-                    // and only shows sections whose IsChecked is "None".
-                    se.EditValue = null;
+                    // A checkbox keeps a flag that the model already holds; anything else starts as
+                    // null, so Check_Change treats it as unset and only shows sections whose
+                    // IsChecked is "None".
+                    se.EditValue = se.EditValue as bool?;
                     break;
             }
 
@@ -861,7 +866,7 @@ namespace torbetra.Common.View
         private void torbetra_ComboBox_Changed(object sender, EventArgs e)
         {
             // Same placeholder role as in Check_Change: an unloaded section has no panel in the
-            // list.
+            // list, so each section starts from a fresh one.
             FlowLayoutPanel panel = new FlowLayoutPanel();
             // A cleared selection (null) changes nothing, so sections keep the visibility they had
             // before the clear.
@@ -872,6 +877,7 @@ namespace torbetra.Common.View
                     if ((bc is MetaConrol) && (((bc as MetaConrol).ListControl != null) && ((bc as MetaConrol).ListControl.Name != null))
                         && (((bc as MetaConrol).ListControl == sender)))
                     {
+                        panel = new FlowLayoutPanel();
                         foreach (FlowLayoutPanel item in panels)
                         {
                             if (item.Name == bc.Name)
@@ -907,14 +913,15 @@ namespace torbetra.Common.View
 
         private void Check_Change(SimpleEdit se)
         {
-            // This placeholder stands in when the dependent section's page has not been loaded, so
-            // the visibility assignment below has a target.
+            // This placeholder, made afresh for each section, stands in when the dependent
+            // section's page has not been loaded, so the visibility assignment below has a target.
             FlowLayoutPanel panel = new FlowLayoutPanel();
             foreach (BaseControl bc in basecontrols)
             {
                 if ((bc is MetaConrol) && (((bc as MetaConrol).ListControl != null) && ((bc as MetaConrol).ListControl.Name != null))
                     && (((bc as MetaConrol).ListControl == se)))
                 {
+                    panel = new FlowLayoutPanel();
                     foreach (FlowLayoutPanel item in panels)
                     {
                         if (item.Name == bc.Name)
@@ -1002,8 +1009,10 @@ namespace torbetra.Common.View
                 }
             }
             ClearProperty(CurrentPage);
-            // The model's values are cleared first, and then the page's panel is disposed.
+            // The model's values are cleared first, and then the page's panel is disposed; the
+            // panels of nested sections and pages go with it and leave the list too.
             PagePanels.DisposePanel(CurrentPage.Name);
+            panels.RemoveAll(panel => panel.IsDisposed);
         }
         private void ClearProperty(BaseControl parent)
         {

@@ -959,12 +959,14 @@ namespace torbetra.Common.View
 
         private void EditorView_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Deletes the whole "temp" folder under the application path, recursively, on every
-            // close. Anything another open editor window keeps there is removed as well. An
-            // IOException here (a file still locked) escapes from FormClosing.
-            string tempDir = Path.Combine(Config.GetAppPath(), "temp");
+            // Deletes this program's own work folder under "temp", recursively, on every close;
+            // other editors' folders stay. A file still locked keeps the folder for a later close.
+            string tempDir = Config.GetTempPath();
             if (Directory.Exists(tempDir))
-                Directory.Delete(tempDir, true);
+            {
+                try { Directory.Delete(tempDir, true); }
+                catch (IOException) { }
+            }
         }       
     }
 }
