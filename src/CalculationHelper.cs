@@ -191,7 +191,7 @@ namespace torbetra.Common
             if (cell.EditValue.ToString() != "NaN" && cell.EditValue.ToString() != "")
             {
                 // Commas become dots so NCalc can read decimals written with a comma separator.
-                var ev = ((object)(new NCalc.Expression(cell.EditValue.ToString().Replace(',', '.')).Evaluate())).ToString();
+                var ev = new NCalc.Expression(cell.EditValue.ToString().Replace(',', '.')).Evaluate().ToString();
                 decimal ev_result = 0; decimal.TryParse(ev, out ev_result);
                 cell.EditValue = ev_result;
                 this.SetCellValue(cell, ev_result);
@@ -276,7 +276,7 @@ namespace torbetra.Common
             foreach (Match m in regex.Matches(formula))
             {
                 GroupCollection gc = m.Groups;
-                string s2 = "", s1 = "", func = ""; ;
+                string s2 = "", s1 = "", func = "";
                 foreach (String key in regex.GetGroupNames())
                 {
                     if (key == "func_value"

@@ -39,7 +39,7 @@ namespace torbetra.Common
 
            
 
-          EditorMediator Mediator = new EditorMediator(editorView, this.Report, filename);
+          new EditorMediator(editorView, this.Report, filename);
 
           View.Splash.Splash splash = new View.Splash.Splash(editorView, ViewType.Editor);
           return splash;

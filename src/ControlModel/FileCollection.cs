@@ -20,7 +20,7 @@ namespace torbetra.Common.ControlModel
         /// </summary>
         IList List
         {
-            get { return list as IList; }
+            get { return list; }
         }
 
         /// <summary>

@@ -312,7 +312,7 @@ namespace torbetra.Common.ControlModel
             set
             {
                 // Zero or negative widths become 100. For example, -5 gives 100.
-                if(Convert.ToInt32(value) > 0)
+                if(value > 0)
                     _widthcolumn = value;
                 else
                     _widthcolumn = 100;

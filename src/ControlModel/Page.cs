@@ -198,7 +198,7 @@ namespace torbetra.Common.ControlModel
         {
             if (ListControl != null)
             {
-                newControl.ListControl = ReportUtils.GetControlByNameUp(newControl as BaseControl, newControl.ListControl.Name, (newControl as BaseControl).Root) as BaseControl;
+                newControl.ListControl = ReportUtils.GetControlByNameUp(newControl as BaseControl, newControl.ListControl.Name, (newControl as BaseControl).Root);
             }
 
             ReportUtils.DoAction((newControl as BaseControl).Children, bs =>

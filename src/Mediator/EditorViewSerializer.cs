@@ -63,7 +63,7 @@ namespace torbetra.Common.Mediator
 
 				report.RunMode = ViewType.Editor;
 				editor.Report = report;
-				(fr as ITreeListWindow).Report = report;
+				fr.Report = report;
 				this.config = report.SerialaizerConfig;
 
 				this.Deserialize(CreateXmlReader(FileName), form, report);

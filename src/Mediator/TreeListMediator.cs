@@ -111,13 +111,9 @@ namespace torbetra.Common.Mediator
 
         private void MetaData_ListAdded(object sender, MetaDataListAddedEventArgs e)
         {
-            Report report = this.formMediator.Report;
-            
             DictionaryList newItem = e.newItem;
 
-            TreeListNode parent = this.rootNode;
-
-            TreeListNode createdItem = formMediator.View.tlControls.AppendNode(new string[] { newItem.Name , newItem.Caption}, (TreeListNode)parent, (object)newItem);
+            TreeListNode createdItem = formMediator.View.tlControls.AppendNode(new string[] { newItem.Name , newItem.Caption}, this.rootNode, newItem);
 
             newItem.tlItem = createdItem;
 

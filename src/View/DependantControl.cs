@@ -119,13 +119,12 @@ namespace torbetra.Common.View
         }
 
         /// <summary>
-        /// Sender must be a torbetraBaseEdit that is also a Windows Forms control, or the cast
-        /// throws.
+        /// Sender must be a torbetraBaseEdit.
         /// </summary>
         private void editor_EditValueChanged(object sender, EventArgs e)
         {
             torbetraBaseEdit editor = sender as torbetraBaseEdit;
-            string editorName = ((System.Windows.Forms.Control)editor).Name;
+            string editorName = editor.Name;
             if (Source2Controls.ContainsKey(torbetra.Utils.Utils.GetFieldName(editorName)))
             {
                 foreach (BaseControl dependant in Source2Controls[torbetra.Utils.Utils.GetFieldName(editorName)])

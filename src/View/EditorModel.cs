@@ -505,9 +505,9 @@ namespace torbetra.Common.View
                     editor.Height = grid.HeightGrid;
                 }
                 
-                (editor as torbetraGrid).gc.Width = grid.WidthGrid;
-                (editor as torbetraGrid).Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
-                (editor as torbetraGrid).ChangeCell += new EventHandler(torbetra_ControlEditValue_Changed);
+                ag.gc.Width = grid.WidthGrid;
+                ag.Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
+                ag.ChangeCell += new EventHandler(torbetra_ControlEditValue_Changed);
             }
             else if (ctrl is GridAddedRow)
             {
@@ -517,11 +517,11 @@ namespace torbetra.Common.View
 
                 editor = ag;
                 editor.Width = window.ContentPanel.Width;
-                editor.Height = (editor as torbetraGridAddedRow).gc.Height;
-                (editor as torbetraGridAddedRow).Width = grid.WidthGrid;
-                (editor as torbetraGridAddedRow).gc.Width = grid.WidthGrid;
-                (editor as torbetraGridAddedRow).Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
-                (editor as torbetraGridAddedRow).ChangeCell += new EventHandler(torbetra_ControlEditValue_Changed);
+                editor.Height = ag.gc.Height;
+                ag.Width = grid.WidthGrid;
+                ag.gc.Width = grid.WidthGrid;
+                ag.Width = grid.WidthGrid + grid.WidthCaption + grid.Interval + 100;
+                ag.ChangeCell += new EventHandler(torbetra_ControlEditValue_Changed);
             }
             else if (ctrl is GridAddedPage)
             {
@@ -575,8 +575,7 @@ namespace torbetra.Common.View
                 {
                     // The default is matched against item Codes as a string; when no item matches,
                     // EditValue is set to null.
-                    var cAr1 = combo.Source.Items.Cast<DictionaryListItem>().FirstOrDefault(i => i.Code == combo.DefaultValue.ToString());
-                    combo.EditValue = cAr1;
+                    combo.EditValue = combo.Source.Items.Cast<DictionaryListItem>().FirstOrDefault(i => i.Code == combo.DefaultValue.ToString());
                 }
             }
             if (editor != null)

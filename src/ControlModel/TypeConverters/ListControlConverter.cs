@@ -145,8 +145,7 @@ namespace torbetra.Common.ControlModel.TypeConverters
         {
             if ((destinationType == typeof(String)) && (value is BaseControl))
             {
-                BaseControl str = (BaseControl)value;
-                return str.Name;
+                return ((BaseControl)value).Name;
 
             }
             return (base.ConvertTo(context, culture, value, destinationType));
