@@ -26,8 +26,7 @@ namespace torbetra.Common
             EditorView editorView = new EditorView();
 
             new EditorMediator(editorView, this.Report, "");
-            View.Splash.Splash splash = new View.Splash.Splash(editorView, ViewType.Editor);
-            return splash;
+            return new View.Splash.Splash(editorView, ViewType.Editor);
 
         }
 
@@ -41,8 +40,7 @@ namespace torbetra.Common
 
           new EditorMediator(editorView, this.Report, filename);
 
-          View.Splash.Splash splash = new View.Splash.Splash(editorView, ViewType.Editor);
-          return splash;
+          return new View.Splash.Splash(editorView, ViewType.Editor);
         }
 
     }

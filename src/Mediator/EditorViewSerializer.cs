@@ -28,8 +28,7 @@ namespace torbetra.Common.Mediator
 		/// <param name="report"></param>
 		public void Serialize(XmlWriter writer, IEditorWindow form, Report report)
 		{
-			EditorViewSerializerConfig c = new EditorViewSerializerConfig();
-			this.Serialize(writer, form, report, c);
+			this.Serialize(writer, form, report, new EditorViewSerializerConfig());
 		}
 
 		public void Serialize(XmlWriter writer, IEditorWindow form, Report report, EditorViewSerializerConfig config)
@@ -207,13 +206,12 @@ namespace torbetra.Common.Mediator
 			string descr = reader.ReadElementContentAsString(DictionaryListItem.Description_tag, config.namespace_av);
 			bool active = reader.ReadElementContentAsBoolean(DictionaryListItem.Active_tag, config.namespace_av);
 
-			DictionaryListItem res = new DictionaryListItem()
+			return new DictionaryListItem()
 			{
 				Code = code,
 				Description = descr,
 				Active = active
 			};
-			return res;
 		}
 
 		#region serializing
