@@ -11,7 +11,7 @@ namespace torbetra.Common
         /// Finds only controls whose exact type is Page, so subclasses such as GridPage are not
         /// returned.
         /// </summary>
-        public static List<BaseControl> GetAllPges(Report report)
+        public static List<BaseControl> GetAllPages(Report report)
         {
             List<BaseControl> pages = new List<BaseControl>();
             GetControls(report.Children, ref pages, new List<Type> { typeof(Page) });

@@ -993,17 +993,17 @@ namespace torbetra.Common.View
         }
         public void ClearCurrentPage()
         {
-            List<FlowLayoutPanel> panelsWitchNulls = new List<FlowLayoutPanel>();
+            List<FlowLayoutPanel> sectionPanels = new List<FlowLayoutPanel>();
             for (int i = 0; i < CurrentPage.Children.Count; i++)
             {
                 if (CurrentPage.Children[i] is MetaConrol)
                 {
                     // Section panels are matched by name only, and only for the page's direct
                     // MetaConrol children.
-                    panelsWitchNulls = panels.Where(panel => panel.Name == CurrentPage.Children[i].Name).ToList();
-                    for (int k = 0; k < panelsWitchNulls.Count; k++)
+                    sectionPanels = panels.Where(panel => panel.Name == CurrentPage.Children[i].Name).ToList();
+                    for (int k = 0; k < sectionPanels.Count; k++)
                     {
-                        panels.Remove(panelsWitchNulls[k]);
+                        panels.Remove(sectionPanels[k]);
                     }
                 }
             }

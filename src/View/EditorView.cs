@@ -427,7 +427,7 @@ namespace torbetra.Common.View
             // 
             this.btn_file.Location = new Point(317, 36);
             this.btn_file.MenuManager = this.ribbon.Manager;
-            this.btn_file.Name = "btnClearPage";
+            this.btn_file.Name = "btn_file";
             this.btn_file.Size = new Size(35, 23);
             this.btn_file.TabIndex = 2;
             this.btn_file.Image = Resources.attach20;

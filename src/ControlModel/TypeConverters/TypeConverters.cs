@@ -96,7 +96,7 @@ namespace torbetra.Common.ControlModel.TypeConverters
         protected override IEnumerable<BaseControl> GetControls(BaseControl instance)
         {
             Report report = instance.Root as Report;
-            return report == null ? new List<BaseControl>() : ReportUtils.GetAllPges(report);
+            return report == null ? new List<BaseControl>() : ReportUtils.GetAllPages(report);
         }
     }
 }
